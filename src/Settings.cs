@@ -33,7 +33,7 @@ namespace VolumeKeys
 	{
 		private static string filename =
 			System.IO.Path.GetDirectoryName(
-					System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase)
+					System.Reflection.Assembly.GetExecutingAssembly().Location)
 			+ "\\settings.xml";
 
 		public static void Save(Settings obj)

@@ -105,6 +105,7 @@ namespace VolumeKeys
 			this.TopMost = true;
 			this.Load += new System.EventHandler(this.Form1_Load);
 			this.Click += new System.EventHandler(this.Form1_Click);
+			this.Closing += new System.ComponentModel.CancelEventHandler(this.Form1_Closing);
 			this.ResumeLayout(false);
 		}
 		#endregion
@@ -669,7 +670,7 @@ namespace VolumeKeys
 				try 
 				{
 					rk = Registry.CurrentUser.OpenSubKey("ControlPanel\\SoundCategories\\Ring", true);
-					rk.SetValue("initVol", savedInitVol);
+					rk.SetValue("InitVol", savedInitVol);
 					rk.Close();
 				}
 				catch 
