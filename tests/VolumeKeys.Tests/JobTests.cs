@@ -2,11 +2,10 @@ using System;
 using System.Windows.Forms;
 using Stubs;
 using Xunit;
-using static VolumeKeys.Tests.PhoneTest;
 
 namespace VolumeKeys.Tests
 {
-	public class KeysTests
+	public class KeysTests : PhoneTest
 	{
 		[Fact]
 		public void VolumeUpMovesOneStepAndShowsTheBar()
@@ -45,7 +44,7 @@ namespace VolumeKeys.Tests
 		}
 	}
 
-	public class BarTests
+	public class BarTests : PhoneTest
 	{
 		[Fact]
 		public void TapSetsThePercentageOrOnlyTheVolumeThatUnmuteRestores()
@@ -66,7 +65,7 @@ namespace VolumeKeys.Tests
 		}
 	}
 
-	public class ButtonTests
+	public class ButtonTests : PhoneTest
 	{
 		private static void SetRinger()
 		{
@@ -119,7 +118,7 @@ namespace VolumeKeys.Tests
 		}
 	}
 
-	public class ShowingTests
+	public class ShowingTests : PhoneTest
 	{
 		[Fact]
 		public void TheBarHidesAfterTheTimeout()
@@ -148,7 +147,7 @@ namespace VolumeKeys.Tests
 		}
 	}
 
-	public class LayoutTests
+	public class LayoutTests : PhoneTest
 	{
 		[Fact]
 		public void RightPositionStandsAtTheRightEdgeAgainAfterRotation()
@@ -169,7 +168,7 @@ namespace VolumeKeys.Tests
 		}
 	}
 
-	public class CallTests
+	public class CallTests : PhoneTest
 	{
 		[Fact]
 		public void ACallHidesTheButtonsAndLeavesTheRegistry()
@@ -188,7 +187,7 @@ namespace VolumeKeys.Tests
 		}
 	}
 
-	public class SettingsTests
+	public class SettingsTests : PhoneTest
 	{
 		[Fact]
 		public void LoadReadsBackWhatSaveWrote()
@@ -229,7 +228,7 @@ namespace VolumeKeys.Tests
 		}
 	}
 
-	public class EndTests
+	public class EndTests : PhoneTest
 	{
 		[Fact]
 		public void AfterTheFormClosesAKeyChangesNothing()

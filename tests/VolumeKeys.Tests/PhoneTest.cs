@@ -8,7 +8,7 @@ namespace VolumeKeys.Tests
 	/// <summary>
 	/// Starts the program's form on the stand-in phone and reads back the phone's registry.
 	/// </summary>
-	public static class PhoneTest
+	public class PhoneTest
 	{
 		public const string Overrides = "ControlPanel\\Notifications\\ShellOverrides";
 		public const string Volume = "ControlPanel\\Volume";
