@@ -51,10 +51,11 @@ namespace VolumeKeys
 		public static Settings Load()
 		{
 			Settings obj = new Settings();
+			System.IO.StreamReader file = null;
 			
 			try 
 			{
-				System.IO.StreamReader file = new System.IO.StreamReader( filename );
+				file = new System.IO.StreamReader( filename );
 				System.Xml.Serialization.XmlSerializer x = new System.Xml.Serialization.XmlSerializer( typeof(Settings) );
 				// If the file does not contain a Settings object, the "as" cast returns null.
 				obj = x.Deserialize( file ) as Settings;
@@ -62,6 +63,8 @@ namespace VolumeKeys
 			} 
 			catch 
 			{
+				if (file != null)
+					file.Close();
 			}
 
 			return obj;

@@ -119,7 +119,8 @@ namespace VolumeKeys
 		{
 			// Chooses a factor of 1 for a 192 DPI screen and 0.5 for any other DPI; it must be set
 			// before the images are resized and before Layout, which both read it.
-			Program.scale = this.CreateGraphics().DpiX == 192 ? 1 : 0.5f;
+			using (Graphics g = this.CreateGraphics())
+				Program.scale = g.DpiX == 192 ? 1 : 0.5f;
 			
 			// Loaded before InitializeComponent so that Layout and the timers already see the
 			// stored settings.
@@ -181,6 +182,7 @@ namespace VolumeKeys
 			Bitmap bmp = new Bitmap(newWidth, newHeight);
 			Graphics g = Graphics.FromImage(bmp);
 			g.DrawImage(src, new Rectangle(0, 0, newWidth, newHeight), new Rectangle(0, 0, src.Width, src.Height), GraphicsUnit.Pixel);
+			g.Dispose();
 
 			return (Image)bmp;
 		}
@@ -254,6 +256,7 @@ namespace VolumeKeys
 					RegistryKey rk = Registry.CurrentUser.OpenSubKey("ControlPanel\\Sounds\\RingTone0", true);
 					savedSound = Convert.ToString(rk.GetValue("Sound", ""));
 					rk.SetValue("Sound", "*vibrate*");
+					rk.Close();
 				}
 				catch 
 				{
@@ -275,6 +278,7 @@ namespace VolumeKeys
 				{				
 					RegistryKey rk = Registry.CurrentUser.OpenSubKey("ControlPanel\\Sounds\\RingTone0", true);
 					rk.SetValue("Sound", savedSound);
+					rk.Close();
 				}
 				catch 
 				{
@@ -523,10 +527,12 @@ namespace VolumeKeys
 						else
 							currentVolume -= stepResolution;
 					}
-					// While muted or vibrating, a key press changes only the bar, not the real
-					// volume.
+					// While muted or vibrating, a key press changes only the bar and the saved
+					// volume, not the real volume.
 					if (!imageButton1.Pressed && !imageButton2.Pressed)
 						SetVolume(currentVolume);
+					else
+						savedVolume = currentVolume;
 
 					SetProgress(currentVolume);
 				}
@@ -547,13 +553,20 @@ namespace VolumeKeys
 					rk.Close();
 				
 					// The stored value is read from the high 16 bits and divided by 255, the
-					// reverse of the packing done in SetVolume. It returns 0 during a call or when
-					// the registry read fails.
+					// reverse of the packing done in SetVolume. It returns 0 when the registry read
+					// fails.
 					volume = (int)((volume & 0xffff0000) >> 16) / 255;
 				} 
 				catch 
 				{
 				}
+			}
+			else
+			{
+				// During a call SetVolume sets only the wave-out volume, so it is read back from
+				// the low byte.
+				Win.waveOutGetVolume(IntPtr.Zero, out volume);
+				volume &= 0xff;
 			}
 			return volume;
 		}

@@ -133,6 +133,9 @@ namespace VolumeKeys
 		public static extern int waveOutSetVolume(IntPtr hwo, int dwVolume);
 
 		[DllImport("coredll.dll")]
+		public static extern int waveOutGetVolume(IntPtr hwo, out int pdwVolume);
+
+		[DllImport("coredll.dll")]
 		public static extern void AudioUpdateFromRegistry();
 
 		[DllImport("coredll.dll")]

@@ -45,6 +45,8 @@ static struct
 } longs[WINDOWS];
 static int windows;
 static int shell;
+/* The same level, 128, as the SavedVolume in registry/. */
+static uint32_t wave_volume = 0x8080;
 
 static int *window_long(intptr_t hwnd, int index)
 {
@@ -134,8 +136,15 @@ int GetWindowRect(intptr_t hWnd, RECT *lpRect)
 	return 0;
 }
 
+int waveOutGetVolume(intptr_t hwo, uint32_t *pdwVolume)
+{
+	*pdwVolume = wave_volume;
+	return 0;
+}
+
 int waveOutSetVolume(intptr_t hwo, uint32_t dwVolume)
 {
+	wave_volume = dwVolume;
 	fprintf(stderr, "phone: waveOutSetVolume 0x%x\n", dwVolume);
 	return 0;
 }

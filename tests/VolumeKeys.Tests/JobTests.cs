@@ -177,10 +177,16 @@ namespace VolumeKeys.Tests
 			VolumeForm form = Start(new Settings());
 			ImageButton mute = Find<ImageButton>(form, 0);
 			ImageButton vibrate = Find<ImageButton>(form, 1);
+			Phone.PressKey(Win.VK_VOLUME_UP);
 			Phone.SetCallState(1);
 			Assert.False(mute.Visible || vibrate.Visible);
 			Phone.PressKey(Win.VK_VOLUME_UP);
-			Assert.Equal(Packed(128), SavedVolume());
+			Phone.PressKey(Win.VK_VOLUME_UP);
+			Assert.Equal(Packed(144), SavedVolume());
+			// Each press in a call goes on from the wave-out volume that the one before set.
+			int wave;
+			Win.waveOutGetVolume(IntPtr.Zero, out wave);
+			Assert.Equal(0xb0b0, wave);
 
 			Phone.SetCallState(0);
 			Assert.True(mute.Visible && vibrate.Visible);
@@ -219,9 +225,6 @@ namespace VolumeKeys.Tests
 
 			System.IO.File.WriteAllText(file, "not xml");
 			Settings loaded = SettingsHelper.Load();
-			// Load leaves an unreadable file open; its finalizer closes it for the next Save.
-			GC.Collect();
-			GC.WaitForPendingFinalizers();
 			Assert.Equal(1000, loaded.FormTimeout);
 			Assert.Equal(16, loaded.Steps);
 			Assert.Equal(Settings.PortraitPositions.Left, loaded.PortraitPosition);
