@@ -23,8 +23,8 @@ namespace VolumeKeys
 
 		private bool isDebug = false;
 
-		private ImageButton imageButton1;
-		private ImageButton imageButton2;
+		private ImageButton muteButton;
+		private ImageButton vibrateButton;
 		private HookProc hookDeleg;
 		private static int hHook = 0;
 		private int skipkey;     // first hook receives 117 then 92!!
@@ -138,29 +138,29 @@ namespace VolumeKeys
 			VibrateTimer = new System.Windows.Forms.Timer();
 			VibrateTimer.Tick += new EventHandler(this.VibrateTimer_Tick);
 
-			imageButton1 = new ImageButton();
+			muteButton = new ImageButton();
 			Image image1 = VolumeForm.ResizeImage(VolumeKeys.Properties.Resources.buttonMuteNormal, Program.scale);
 			Image image2 = VolumeForm.ResizeImage(VolumeKeys.Properties.Resources.buttonMutePressed, Program.scale);
-			imageButton1.Height = image1.Height;
-			imageButton1.Width = image1.Width;
-			imageButton1.BackColor = System.Drawing.Color.FromArgb(((int)(((byte)(33)))), ((int)(((byte)(33)))), ((int)(((byte)(33)))));
-			imageButton1.ImageNormal = image1;
-			imageButton1.ImagePressed = image2;
-			imageButton1.Click += new System.EventHandler(this.imageButton1_Click);
-			imageButton1.PressedChanged += new ImageButton.PressedChangedEventHandler(imageButton1_PressedChanged);
-			this.Controls.Add(imageButton1);
+			muteButton.Height = image1.Height;
+			muteButton.Width = image1.Width;
+			muteButton.BackColor = System.Drawing.Color.FromArgb(((int)(((byte)(33)))), ((int)(((byte)(33)))), ((int)(((byte)(33)))));
+			muteButton.ImageNormal = image1;
+			muteButton.ImagePressed = image2;
+			muteButton.Click += new System.EventHandler(this.muteButton_Click);
+			muteButton.PressedChanged += new ImageButton.PressedChangedEventHandler(muteButton_PressedChanged);
+			this.Controls.Add(muteButton);
 
-			imageButton2 = new ImageButton();
+			vibrateButton = new ImageButton();
 			Image image3 = VolumeForm.ResizeImage(VolumeKeys.Properties.Resources.buttonVibraNormal, Program.scale);
 			Image image4 = VolumeForm.ResizeImage(VolumeKeys.Properties.Resources.buttonVibraPressed, Program.scale);
-			imageButton2.Height = image3.Height;
-			imageButton2.Width = image3.Width;
-			imageButton2.BackColor = System.Drawing.Color.FromArgb(((int)(((byte)(33)))), ((int)(((byte)(33)))), ((int)(((byte)(33)))));
-			imageButton2.ImageNormal = image3;
-			imageButton2.ImagePressed = image4;
-			imageButton2.Click += new System.EventHandler(this.imageButton2_Click);
-			imageButton2.PressedChanged += new ImageButton.PressedChangedEventHandler(imageButton2_PressedChanged);
-			this.Controls.Add(imageButton2);
+			vibrateButton.Height = image3.Height;
+			vibrateButton.Width = image3.Width;
+			vibrateButton.BackColor = System.Drawing.Color.FromArgb(((int)(((byte)(33)))), ((int)(((byte)(33)))), ((int)(((byte)(33)))));
+			vibrateButton.ImageNormal = image3;
+			vibrateButton.ImagePressed = image4;
+			vibrateButton.Click += new System.EventHandler(this.vibrateButton_Click);
+			vibrateButton.PressedChanged += new ImageButton.PressedChangedEventHandler(vibrateButton_PressedChanged);
+			this.Controls.Add(vibrateButton);
 
 			Layout();
 
@@ -198,7 +198,7 @@ namespace VolumeKeys
 		{
 			// While mute or vibrate is pressed, the slider only updates the stored volume, so
 			// releasing the button later restores what the user chose.
-			if (!imageButton1.Pressed && !imageButton2.Pressed)
+			if (!muteButton.Pressed && !vibrateButton.Pressed)
 				SetVolume(percent * 255 / 100);
 			else
 				savedVolume = percent * 255 / 100;
@@ -212,10 +212,10 @@ namespace VolumeKeys
 		/// Mute and vibrate exclude each other, and setting the other button's Pressed fires its
 		/// handler and restores its state first.
 		/// </summary>
-		private void imageButton1_PressedChanged(bool state)
+		private void muteButton_PressedChanged(bool state)
 		{
-			if (state && imageButton2.Pressed)
-				imageButton2.Pressed = false;
+			if (state && vibrateButton.Pressed)
+				vibrateButton.Pressed = false;
 
 			if (state) 
 			{
@@ -242,10 +242,10 @@ namespace VolumeKeys
 			}
 		}
 
-		private void imageButton2_PressedChanged(bool state)
+		private void vibrateButton_PressedChanged(bool state)
 		{
-			if (state && imageButton1.Pressed)
-				imageButton1.Pressed = false;
+			if (state && muteButton.Pressed)
+				muteButton.Pressed = false;
 
 			if (state) 
 			{
@@ -291,18 +291,18 @@ namespace VolumeKeys
 			}
 		}
 
-		private void imageButton1_Click(object sender, EventArgs e)
+		private void muteButton_Click(object sender, EventArgs e)
 		{
 			ShowForm();
 			// Toggling Pressed raises PressedChanged, which does the real muting or unmuting.
-			imageButton1.Pressed = !imageButton1.Pressed;
+			muteButton.Pressed = !muteButton.Pressed;
 			StartTimerHide();
 		}
 
-		private void imageButton2_Click(object sender, EventArgs e)
+		private void vibrateButton_Click(object sender, EventArgs e)
 		{
 			ShowForm();
-			imageButton2.Pressed = !imageButton2.Pressed;
+			vibrateButton.Pressed = !vibrateButton.Pressed;
 			StartTimerHide();
 		}
 
@@ -388,8 +388,8 @@ namespace VolumeKeys
 				volumeProgress1.Bounds = new Rectangle(Program.Scale(6), Program.Scale(6), Program.Scale(83), Height - Program.Scale(200));
 				volumeProgress1.Orientation = Microsoft.WindowsCE.Forms.ScreenOrientation.Angle0;
 
-				imageButton1.Location = new Point(Program.Scale(7), volumeProgress1.Top + volumeProgress1.Height + Program.Scale(10));
-				imageButton2.Location = new Point(Program.Scale(7), imageButton1.Top + imageButton1.Height + Program.Scale(10));
+				muteButton.Location = new Point(Program.Scale(7), volumeProgress1.Top + volumeProgress1.Height + Program.Scale(10));
+				vibrateButton.Location = new Point(Program.Scale(7), muteButton.Top + muteButton.Height + Program.Scale(10));
 
 				if (isDebug)
 				{
@@ -407,10 +407,10 @@ namespace VolumeKeys
 				Bounds = new Rectangle(0, top, 
 									   Screen.PrimaryScreen.Bounds.Width, Program.Scale(desiredWidth));
 
-				imageButton2.Location = new Point(Width - imageButton2.Width - Program.Scale(10), Program.Scale(7));
-				imageButton1.Location = new Point(imageButton2.Left - (imageButton1.Width + Program.Scale(10)), Program.Scale(7));
+				vibrateButton.Location = new Point(Width - vibrateButton.Width - Program.Scale(10), Program.Scale(7));
+				muteButton.Location = new Point(vibrateButton.Left - (muteButton.Width + Program.Scale(10)), Program.Scale(7));
 
-				volumeProgress1.Bounds = new Rectangle(Program.Scale(6), Program.Scale(6), imageButton1.Left - (volumeProgress1.Left + Program.Scale(10)), Program.Scale(83));
+				volumeProgress1.Bounds = new Rectangle(Program.Scale(6), Program.Scale(6), muteButton.Left - (volumeProgress1.Left + Program.Scale(10)), Program.Scale(83));
 				volumeProgress1.Orientation = Microsoft.WindowsCE.Forms.ScreenOrientation.Angle90;
 				
 				if (isDebug)
@@ -437,14 +437,14 @@ namespace VolumeKeys
 			if ((int)args.NewValue == 1) 
 			{
 				isInCall = true;
-				imageButton1.Visible = false;
-				imageButton2.Visible = false;
+				muteButton.Visible = false;
+				vibrateButton.Visible = false;
 			} 
 			else 
 			{
 				isInCall = false;
-				imageButton1.Visible = true;
-				imageButton2.Visible = true;
+				muteButton.Visible = true;
+				vibrateButton.Visible = true;
 			}
 		}
 
@@ -503,7 +503,7 @@ namespace VolumeKeys
 				if (wParam.ToInt32() == Win.WM_KEYDOWN)			
 				{
 					int currentVolume;
-					if (imageButton1.Pressed || imageButton2.Pressed)
+					if (muteButton.Pressed || vibrateButton.Pressed)
 						currentVolume = savedVolume;
 					else
 						currentVolume = GetVolume();
@@ -529,7 +529,7 @@ namespace VolumeKeys
 					}
 					// While muted or vibrating, a key press changes only the bar and the saved
 					// volume, not the real volume.
-					if (!imageButton1.Pressed && !imageButton2.Pressed)
+					if (!muteButton.Pressed && !vibrateButton.Pressed)
 						SetVolume(currentVolume);
 					else
 						savedVolume = currentVolume;
