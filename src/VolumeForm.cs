@@ -139,25 +139,25 @@ namespace VolumeKeys
 			VibrateTimer.Tick += new EventHandler(this.VibrateTimer_Tick);
 
 			muteButton = new ImageButton();
-			Image image1 = VolumeForm.ResizeImage(VolumeKeys.Properties.Resources.buttonMuteNormal, Program.scale);
-			Image image2 = VolumeForm.ResizeImage(VolumeKeys.Properties.Resources.buttonMutePressed, Program.scale);
-			muteButton.Height = image1.Height;
-			muteButton.Width = image1.Width;
+			Image muteNormal = VolumeForm.ResizeImage(VolumeKeys.Properties.Resources.buttonMuteNormal, Program.scale);
+			Image mutePressed = VolumeForm.ResizeImage(VolumeKeys.Properties.Resources.buttonMutePressed, Program.scale);
+			muteButton.Height = muteNormal.Height;
+			muteButton.Width = muteNormal.Width;
 			muteButton.BackColor = System.Drawing.Color.FromArgb(((int)(((byte)(33)))), ((int)(((byte)(33)))), ((int)(((byte)(33)))));
-			muteButton.ImageNormal = image1;
-			muteButton.ImagePressed = image2;
+			muteButton.ImageNormal = muteNormal;
+			muteButton.ImagePressed = mutePressed;
 			muteButton.Click += new System.EventHandler(this.muteButton_Click);
 			muteButton.PressedChanged += new ImageButton.PressedChangedEventHandler(muteButton_PressedChanged);
 			this.Controls.Add(muteButton);
 
 			vibrateButton = new ImageButton();
-			Image image3 = VolumeForm.ResizeImage(VolumeKeys.Properties.Resources.buttonVibraNormal, Program.scale);
-			Image image4 = VolumeForm.ResizeImage(VolumeKeys.Properties.Resources.buttonVibraPressed, Program.scale);
-			vibrateButton.Height = image3.Height;
-			vibrateButton.Width = image3.Width;
+			Image vibrateNormal = VolumeForm.ResizeImage(VolumeKeys.Properties.Resources.buttonVibraNormal, Program.scale);
+			Image vibratePressed = VolumeForm.ResizeImage(VolumeKeys.Properties.Resources.buttonVibraPressed, Program.scale);
+			vibrateButton.Height = vibrateNormal.Height;
+			vibrateButton.Width = vibrateNormal.Width;
 			vibrateButton.BackColor = System.Drawing.Color.FromArgb(((int)(((byte)(33)))), ((int)(((byte)(33)))), ((int)(((byte)(33)))));
-			vibrateButton.ImageNormal = image3;
-			vibrateButton.ImagePressed = image4;
+			vibrateButton.ImageNormal = vibrateNormal;
+			vibrateButton.ImagePressed = vibratePressed;
 			vibrateButton.Click += new System.EventHandler(this.vibrateButton_Click);
 			vibrateButton.PressedChanged += new ImageButton.PressedChangedEventHandler(vibrateButton_PressedChanged);
 			this.Controls.Add(vibrateButton);
