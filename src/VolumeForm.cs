@@ -17,8 +17,8 @@ namespace VolumeKeys
 	{
 		private System.ComponentModel.IContainer components;
 		private MainMenu mainMenu1;
-		private TextBox textBox1;
-		private Timer timer1;
+		private TextBox logTextBox;
+		private Timer hideTimer;
 		private VolumeProgress volumeProgress1;
 
 		private bool isDebug = false;
@@ -61,24 +61,24 @@ namespace VolumeKeys
 		private void InitializeComponent()
 		{	
 			this.mainMenu1 = new System.Windows.Forms.MainMenu();
-			this.textBox1 = new System.Windows.Forms.TextBox();
-			this.timer1 = new System.Windows.Forms.Timer();
+			this.logTextBox = new System.Windows.Forms.TextBox();
+			this.hideTimer = new System.Windows.Forms.Timer();
 			this.volumeProgress1 = new VolumeKeys.VolumeProgress();
 			this.SuspendLayout();
 			// 
-			// textBox1
+			// logTextBox
 			// 
-			this.textBox1.Location = new System.Drawing.Point(105, 3);
-			this.textBox1.Multiline = true;
-			this.textBox1.Name = "textBox1";
-			this.textBox1.ReadOnly = true;
-			this.textBox1.Size = new System.Drawing.Size(292, 707);
-			this.textBox1.TabIndex = 0;
-			this.textBox1.Visible = false;
+			this.logTextBox.Location = new System.Drawing.Point(105, 3);
+			this.logTextBox.Multiline = true;
+			this.logTextBox.Name = "logTextBox";
+			this.logTextBox.ReadOnly = true;
+			this.logTextBox.Size = new System.Drawing.Size(292, 707);
+			this.logTextBox.TabIndex = 0;
+			this.logTextBox.Visible = false;
 			// 
-			// timer1
+			// hideTimer
 			// 
-			this.timer1.Tick += new System.EventHandler(this.timer1_Tick);
+			this.hideTimer.Tick += new System.EventHandler(this.hideTimer_Tick);
 			// 
 			// volumeProgress1
 			// 
@@ -96,7 +96,7 @@ namespace VolumeKeys
 			this.BackColor = System.Drawing.Color.FromArgb(((int)(((byte)(33)))), ((int)(((byte)(33)))), ((int)(((byte)(33)))));
 			this.ClientSize = new System.Drawing.Size(96, 826);
 			this.Controls.Add(this.volumeProgress1);
-			this.Controls.Add(this.textBox1);
+			this.Controls.Add(this.logTextBox);
 			this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.None;
 			this.Location = new System.Drawing.Point(0, 52);
 			this.Menu = this.mainMenu1;
@@ -354,9 +354,9 @@ namespace VolumeKeys
 			if (isDebug)
 			{
 				desiredWidth = 300;
-				textBox1.Font = new Font(FontFamily.GenericSansSerif, 4, new FontStyle());
-				textBox1.Width = desiredWidth - 90;
-				textBox1.Visible = true;
+				logTextBox.Font = new Font(FontFamily.GenericSansSerif, 4, new FontStyle());
+				logTextBox.Width = desiredWidth - 90;
+				logTextBox.Visible = true;
 			}
 
 			Win.RECT r = new Win.RECT();
@@ -393,7 +393,7 @@ namespace VolumeKeys
 
 				if (isDebug)
 				{
-					textBox1.Bounds = new Rectangle(volumeProgress1.Width + Program.Scale(10),
+					logTextBox.Bounds = new Rectangle(volumeProgress1.Width + Program.Scale(10),
 						Program.Scale(5), Width - volumeProgress1.Width - Program.Scale(10), Height - Program.Scale(10));
 				}
 			}
@@ -415,7 +415,7 @@ namespace VolumeKeys
 				
 				if (isDebug)
 				{
-					textBox1.Bounds = new Rectangle(Program.Scale(5), volumeProgress1.Height + Program.Scale(10),
+					logTextBox.Bounds = new Rectangle(Program.Scale(5), volumeProgress1.Height + Program.Scale(10),
 						Width - Program.Scale(10), Height - volumeProgress1.Height - Program.Scale(10));
 				}				
 			}
@@ -458,7 +458,7 @@ namespace VolumeKeys
 		{
 			if (isDebug) 
 			{
-				textBox1.Text = text + "\r\n" + textBox1.Text;
+				logTextBox.Text = text + "\r\n" + logTextBox.Text;
 
 				StreamWriter s = File.CreateText("log.txt");
 				s.WriteLine(text);
@@ -707,7 +707,7 @@ namespace VolumeKeys
 			{
 				Layout();
 				// The form is shown full screen, with the taskbar, Start icon and SIP button
-				// hidden, and timer1_Tick shows them again.
+				// hidden, and hideTimer_Tick shows them again.
 				Win.SHFullScreen(Handle, Win.SHFS_HIDESTARTICON | Win.SHFS_HIDETASKBAR | Win.SHFS_HIDESIPBUTTON);
 				Show();
 			}
@@ -719,14 +719,14 @@ namespace VolumeKeys
 			{
 				// Each call restarts the countdown, so repeated key presses keep the bar on
 				// screen.
-				timer1.Interval = settings.FormTimeout;
-				timer1.Enabled = true;
+				hideTimer.Interval = settings.FormTimeout;
+				hideTimer.Enabled = true;
 			}
 		}
 
-		private void timer1_Tick(object sender, EventArgs e)
+		private void hideTimer_Tick(object sender, EventArgs e)
 		{
-			timer1.Enabled = false;
+			hideTimer.Enabled = false;
 			Hide();
 			Win.SHFullScreen(Handle, Win.SHFS_SHOWSTARTICON | Win.SHFS_SHOWTASKBAR | Win.SHFS_SHOWSIPBUTTON);
 		}
