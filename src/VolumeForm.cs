@@ -100,12 +100,12 @@ namespace VolumeKeys
 			this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.None;
 			this.Location = new System.Drawing.Point(0, 52);
 			this.Menu = this.mainMenu1;
-			this.Name = "Form1";
+			this.Name = "VolumeForm";
 			this.Text = "Volume";
 			this.TopMost = true;
-			this.Load += new System.EventHandler(this.Form1_Load);
-			this.Click += new System.EventHandler(this.Form1_Click);
-			this.Closing += new System.ComponentModel.CancelEventHandler(this.Form1_Closing);
+			this.Load += new System.EventHandler(this.VolumeForm_Load);
+			this.Click += new System.EventHandler(this.VolumeForm_Click);
+			this.Closing += new System.ComponentModel.CancelEventHandler(this.VolumeForm_Closing);
 			this.ResumeLayout(false);
 		}
 		#endregion
@@ -306,7 +306,7 @@ namespace VolumeKeys
 			StartTimerHide();
 		}
 
-		private void Form1_Load(object sender, EventArgs e)
+		private void VolumeForm_Load(object sender, EventArgs e)
 		{
 			int s = Win.GetWindowLong(this.Handle, Win.GWL_EXSTYLE);
 			// ORs extra extended style bits onto whatever style the window already has.
@@ -448,7 +448,7 @@ namespace VolumeKeys
 			}
 		}
 
-		private void Form1_Closing(object sender, EventArgs e)
+		private void VolumeForm_Closing(object sender, EventArgs e)
 		{
 			// Clear hook
 			Win.UnhookWindowsHookEx(hHook);
@@ -731,7 +731,7 @@ namespace VolumeKeys
 			Win.SHFullScreen(Handle, Win.SHFS_SHOWSTARTICON | Win.SHFS_SHOWTASKBAR | Win.SHFS_SHOWSIPBUTTON);
 		}
 		
-		private void Form1_Click(object sender, EventArgs e)
+		private void VolumeForm_Click(object sender, EventArgs e)
 		{
 		
 		}
