@@ -19,10 +19,8 @@ namespace VolumeKeys
 			{
 				case Win.WM_SETTINGCHANGE:
 
-					int wParam = ((IntPtr)msg.WParam).ToInt32();
-
 					// Only a setting change with this wParam value triggers a new layout.
-					if (wParam == 0x3002) 
+					if (msg.WParam.ToInt32() == 0x3002) 
 					{
 						msgform.Rotate();
 					}

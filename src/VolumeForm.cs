@@ -143,7 +143,7 @@ namespace VolumeKeys
 			Image mutePressed = VolumeForm.ResizeImage(VolumeKeys.Properties.Resources.buttonMutePressed, Program.scale);
 			muteButton.Height = muteNormal.Height;
 			muteButton.Width = muteNormal.Width;
-			muteButton.BackColor = System.Drawing.Color.FromArgb(((int)(((byte)(33)))), ((int)(((byte)(33)))), ((int)(((byte)(33)))));
+			muteButton.BackColor = System.Drawing.Color.FromArgb(33, 33, 33);
 			muteButton.ImageNormal = muteNormal;
 			muteButton.ImagePressed = mutePressed;
 			muteButton.Click += new System.EventHandler(this.muteButton_Click);
@@ -155,7 +155,7 @@ namespace VolumeKeys
 			Image vibratePressed = VolumeForm.ResizeImage(VolumeKeys.Properties.Resources.buttonVibraPressed, Program.scale);
 			vibrateButton.Height = vibrateNormal.Height;
 			vibrateButton.Width = vibrateNormal.Width;
-			vibrateButton.BackColor = System.Drawing.Color.FromArgb(((int)(((byte)(33)))), ((int)(((byte)(33)))), ((int)(((byte)(33)))));
+			vibrateButton.BackColor = System.Drawing.Color.FromArgb(33, 33, 33);
 			vibrateButton.ImageNormal = vibrateNormal;
 			vibrateButton.ImagePressed = vibratePressed;
 			vibrateButton.Click += new System.EventHandler(this.vibrateButton_Click);
@@ -184,7 +184,7 @@ namespace VolumeKeys
 			g.DrawImage(src, new Rectangle(0, 0, newWidth, newHeight), new Rectangle(0, 0, src.Width, src.Height), GraphicsUnit.Pixel);
 			g.Dispose();
 
-			return (Image)bmp;
+			return bmp;
 		}
 
 		 
@@ -549,7 +549,7 @@ namespace VolumeKeys
 				try 
 				{
 					RegistryKey rk = Registry.CurrentUser.OpenSubKey("ControlPanel\\Notifications\\ShellOverrides");
-					volume = Convert.ToInt32(rk.GetValue("SavedVolume", (int)0));
+					volume = Convert.ToInt32(rk.GetValue("SavedVolume", 0));
 					rk.Close();
 				
 					// The stored value is read from the high 16 bits and divided by 255, the
